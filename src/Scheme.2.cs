@@ -23,6 +23,14 @@ namespace Dalvelia.Monitor.AppScheme
         SS_RUNNING,					    // 方案正在运行
         SS_SIMULATE,					// 方案模拟状态
     }
+    /// <summary>
+    /// 触动关系: 1全与, 2全或
+    /// </summary>
+    public enum SchemeRelation
+    {
+        SRL_OR = 1,
+        SRL_AND = 2,
+    }
     public enum ExecType
     {
         ET_NONE,
