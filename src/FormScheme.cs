@@ -293,9 +293,8 @@ namespace Dalvelia.Monitor.AppScheme
 			LoadScheme();
 			InitShow();
 
-			// Sizes must be recorded after the lists are filled and before any Resize is handled;
-			// while they are zero the resize handler would use zero as the minimum width and base
-			// width.
+			// Sizes are recorded after the lists are filled; while they are zero (the Resize of the
+			// form's autoscaling comes before Load) the resize handler leaves the form as it is.
 			RecordPos();
 		}
 		private void RecordPos()
@@ -904,6 +903,7 @@ namespace Dalvelia.Monitor.AppScheme
 
 		private void FormScheme_Resize(object sender, System.EventArgs e)
 		{
+			if( m_formHeight == 0 ) return;
 			//不改变当前大小,在下面宽度变化处理
 			Height = m_formHeight;
 			if( Width <= m_formWidth ) 
