@@ -784,7 +784,7 @@ namespace Dalvelia.Monitor.AppScheme
                     case SchemeStat.SS_SIMULATE:
                         EnableAll(false);
                         EnableMTItem(cSchemeControlMenuID, 4, true);
-                        EnableMTItem(cSchemeSimulateMenuID, 1, true);
+                        EnableMTItem(cSchemeSimulateMenuID, 2, true);
                         break;
                 }
                 EnableMTItem(cSchemeShowMenuID, 1, true);

@@ -56,9 +56,7 @@ namespace Dalvelia.Monitor.AppScheme
             }
             set
             {
-                // This asserts on the previous name, not the incoming value, so an empty name can
-                // still be stored.
-                System.Diagnostics.Debug.Assert(m_optName != "");
+                System.Diagnostics.Debug.Assert(value != "");
                 m_optName = value;
             }
         }

@@ -436,9 +436,7 @@ namespace Dalvelia.Monitor.AppScheme
 		/// <param name="aDesc"></param>
 		public void AddAction( int objID, int exectype, int esptime, string aDesc)
 		{
-			// The duplicate check looks in the trigger table, not the action table, so an objID
-			// already in actions makes Hashtable.Add throw.
-			if(m_triggerTab.Contains(objID))
+			if(m_actionTab.Contains(objID))
 			{
 				Debug.Assert(false, "repeated Trigger");
 				return;
