@@ -18,13 +18,15 @@ namespace Dalvelia.Monitor.AppScheme.Tests
     public class AppFixture : IDisposable
     {
         /// <summary>
-        /// 启用的方案1(全与): 一楼烟感触动, 排烟风机自动执行, 喷淋阀联动执行
+        /// 方案1(全与): 一楼烟感触动, 排烟风机自动执行, 喷淋阀联动执行; status 1停用 2启用
         /// </summary>
-        public const string cFireScheme =
-            "insert into 方案定义表 values (1, '火警联动', 1, 2, '一楼火警');" +
-            "insert into 方案触动表 values (1, 1, '一楼烟感报警', '');" +
-            "insert into 方案动作表 values (1, 3, 1, 0, '开风机', '01 01');" +
-            "insert into 方案动作表 values (1, 4, 2, 0, '开喷淋', '02 01');";
+        public static string Fire(int status)
+        {
+            return "insert into 方案定义表 values (1, '火警联动', 1, " + status + ", '一楼火警');" +
+                "insert into 方案触动表 values (1, 1, '一楼烟感报警', '');" +
+                "insert into 方案动作表 values (1, 3, 1, 0, '开风机', '01 01');" +
+                "insert into 方案动作表 values (1, 4, 2, 0, '开喷淋', '02 01');";
+        }
 
         public readonly string dbFile = Path.GetTempFileName();
         public readonly DBEngine db;
@@ -90,6 +92,44 @@ namespace Dalvelia.Monitor.AppScheme.Tests
         public ListView list(string name)
         {
             return Control<ListView>(panel, name);
+        }
+        /// <summary>
+        /// 方案面板中列表的各行: 列以|分隔
+        /// </summary>
+        public string[] Items(string name)
+        {
+            List<string> rows = new List<string>();
+            foreach (ListViewItem item in list(name).Items)
+            {
+                List<string> cells = new List<string>();
+                foreach (ListViewItem.ListViewSubItem sub in item.SubItems)
+                    cells.Add(sub.Text);
+                rows.Add(string.Join("|", cells));
+            }
+            return rows.ToArray();
+        }
+        public Button Button(string name)
+        {
+            return Control<Button>(panel, name);
+        }
+        /// <summary>
+        /// 现场网络收到的数据
+        /// </summary>
+        public void Receive(string hex)
+        {
+            app.SetReceiveData(0, Hex.Parse(hex));
+        }
+        /// <summary>
+        /// 打开的方案执行确认窗口
+        /// </summary>
+        public static FormAck Ack()
+        {
+            foreach (Form form in Application.OpenForms)
+            {
+                if (form is FormAck)
+                    return (FormAck)form;
+            }
+            return null;
         }
         /// <summary>
         /// 在方案面板中选中方案
