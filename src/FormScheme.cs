@@ -452,6 +452,11 @@ namespace Dalvelia.Monitor.AppScheme
 				lvTriggers.Items.Clear();
 				lvActions.Items.Clear();
 				this.Text = "方案";
+				if( m_curScheme != null && m_curScheme.No == schemeNo )
+				{
+					m_curScheme = null;
+					InitShow();
+				}
 			}			
 		}
 		public void ChangeStat(int schemeNo, SchemeStat stat)

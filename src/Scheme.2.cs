@@ -445,6 +445,8 @@ namespace Dalvelia.Monitor.AppScheme
             // Delete runs before removal; if it throws, the scheme stays in the table.
             scheme.Delete();
             m_schemeTab.Remove(scheme.No);
+            if (m_curScheme == scheme)
+                m_curScheme = null;
         }
         public void SaveScheme(int schemeNo)
         {

@@ -131,11 +131,17 @@ namespace Dalvelia.Monitor.AppScheme.Tests
                 Assert.NotEqual("", f.Table("select * from 方案定义表 where 方案编号 = 2"));
 
                 f.Select(1);
-                f.Menu(20, 2).PerformClick();
+                f.Button("btnThree").PerformClick();
                 Assert.Equal("2", f.Table("select 方案编号 from 方案定义表"));
                 Assert.Equal("", f.Table("select * from 方案触动表") + f.Table("select * from 方案动作表"));
                 Assert.Equal(new string[] { "二楼巡检|启动|全或" }, f.Items("lvSchemes"));
                 Assert.Empty(f.Items("lvTriggers"));
+
+                // 删除后没有当前方案: 启动方案和方案属性什么都不做, 面板的第一个按钮创建方案
+                Assert.Equal(-1, f.mgr.curSchemeNo);
+                f.Button("btnTwo").PerformClick();
+                f.Menu(20, 3).PerformClick();
+                Assert.Equal("创建方案", f.Button("btnThree").Text);
             }
         }
 
