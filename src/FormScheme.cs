@@ -473,7 +473,8 @@ namespace Dalvelia.Monitor.AppScheme
 				lvSchemes.Items[i].SubItems[1].Text = statTxt;
 				
 				//更新方案按钮状态
-				StatChanged(schemeNo);
+				if( m_curScheme != null && m_curScheme.No == schemeNo )
+					StatChanged(schemeNo);
 
 				Scheme scheme = m_iSchemeMgr.GetScheme(schemeNo);
 				//变化为可能的触动关系可改变,和名字
@@ -602,6 +603,7 @@ namespace Dalvelia.Monitor.AppScheme
 						Debug.Assert(false, "unexpect exectype");
 						break;
 				}
+				lvActions.Items[i].SubItems[4].Text = act.desc;
 			}			
 		}
 		public void DelAction(int schemeNo, int objID)

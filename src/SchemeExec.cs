@@ -148,7 +148,7 @@ namespace Dalvelia.Monitor.AppScheme
 			else
 				return;
 			if( !isEnable)
-				ExecFinished(isEnable, null);
+				ExecFinished(isEnable, data);
 			else
 			{
 				m_recvData = data;

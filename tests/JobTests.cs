@@ -194,12 +194,16 @@ namespace Dalvelia.Monitor.AppScheme.Tests
         [Fact]
         public void AlarmRunsTheSchemeAndTheReplyRunsTheConfirmationActions()
         {
-            using (AppFixture f = new AppFixture(AppFixture.Fire(2)))
+            using (AppFixture f = new AppFixture(AppFixture.Fire(2) + cPatrol))
             {
+                f.Select(2);
                 f.Receive("01 00 02 00 01 00 01 01");
                 Assert.True(AppFixture.WaitFor(() => f.HasLine("SEND 3 2 03 00 02 00 02 00 01 01 01")));
                 Assert.Contains(f.Lines(), l => l.StartsWith("SEND 1 2 03 00 01 01 01 00 00 00 08"));
                 Assert.Equal(SchemeStat.SS_RUNNING, f.mgr.GetScheme(1).Status);
+                // 按钮和菜单仍随选中的停用方案2
+                Assert.Equal("模拟方案", f.Button("btnOne").Text);
+                Assert.True(f.Menu(21, 1).Enabled);
                 Assert.DoesNotContain(f.Lines(), l => l.StartsWith("SEND 3 2 03 00 02 00 03"));
 
                 f.Receive("01 00 01 02 01 00 00 00 01 E9 03 00 00");

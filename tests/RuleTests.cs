@@ -102,7 +102,7 @@ namespace Dalvelia.Monitor.AppScheme.Tests
 
                 f.Receive("01 00 01 02 01 00 00 00 00 E9 03 00 00");
                 Assert.True(f.HasLine("SEND 1 2 03 00 01 03 01 00 00 00"));
-                Assert.Equal("1|", f.Table("select 方案编号, 联动确认操作员 from 方案执行记录表"));
+                Assert.Equal("1|0", f.Table("select 方案编号, 联动确认操作员 from 方案执行记录表"));
                 Assert.Equal(SchemeStat.SS_START, f.mgr.GetScheme(1).Status);
             }
         }
@@ -167,7 +167,7 @@ namespace Dalvelia.Monitor.AppScheme.Tests
 
                 f.Menu(21, 3).PerformClick();
                 f.Control<System.Windows.Forms.Button>(AppFixture.Ack(), "btnCancel").PerformClick();
-                Assert.Equal("1|", f.Table("select 方案编号, 联动确认操作员 from 方案执行记录表"));
+                Assert.Equal("1|手动执行终止", f.Table("select 方案编号, 联动确认操作员 from 方案执行记录表"));
                 Assert.Equal(SchemeStat.SS_START, f.mgr.GetScheme(1).Status);
             }
         }
