@@ -304,8 +304,10 @@ namespace Dalvelia.Monitor.AppScheme
                     // device data.
                     devData = new byte[data.Length - 3];
                     System.Array.Copy(data, 3, devData, 0, data.Length - 3);
-                    if (m_schemeMgr != null)
-                        m_schemeMgr.RecvHandler(devData);
+                    // Stop may set the field to null on the UI thread, so it is read once.
+                    SchemeMgr schemeMgr = m_schemeMgr;
+                    if (schemeMgr != null)
+                        schemeMgr.RecvHandler(devData);
                     break;
                 // Device data is queued and handled on the worker thread, so the caller returns at
                 // once. A 3-byte message queues an empty array, which the worker skips.
@@ -446,7 +448,8 @@ namespace Dalvelia.Monitor.AppScheme
             // The tables are cleared but kept, so a later Start rebuilds them into the same
             // instances.
             if (m_tdevTab != null)
-                m_tdevTab.Clear();
+                lock (m_tdevTab)
+                    m_tdevTab.Clear();
             if (m_devTab == null)
                 return;
             m_devTab.Clear();
@@ -605,9 +608,11 @@ namespace Dalvelia.Monitor.AppScheme
         private void devTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             // This runs on a timer pool thread every second, visiting each registered map object
-            // once even if several share one key.
-            foreach (SchemeDevice device in m_tdevTab.Values)
-                device.SecondDeal();
+            // once even if several share one key; the lock keeps Stop from clearing the table
+            // while it is enumerated.
+            lock (m_tdevTab)
+                foreach (SchemeDevice device in m_tdevTab.Values)
+                    device.SecondDeal();
         }
 
         /// <summary>

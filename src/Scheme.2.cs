@@ -134,7 +134,7 @@ namespace Dalvelia.Monitor.AppScheme
             // A trigger load failure still lets actions load, but the overall result is then
             // false.
             retVal = LoadTriggers();
-            retVal = retVal && LoadActions();
+            retVal = LoadActions() && retVal;
             return retVal;
         }
         public void UnInitialize()

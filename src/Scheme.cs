@@ -603,6 +603,8 @@ namespace Dalvelia.Monitor.AppScheme
 					// it doubles as an update.
 					if(!m_triggerTab.Contains(eArg.objID))
 						m_triggerTab.Add(eArg.objID, new TriggerInfo(eArg.desc));
+					else
+						((TriggerInfo)m_triggerTab[eArg.objID]).desc = eArg.desc;
 					UpdateTriggerDB(eArg);
 					m_iFormScheme.AddTrigger(No, eArg.objID);
 				}
@@ -641,8 +643,7 @@ namespace Dalvelia.Monitor.AppScheme
 				case Optype.OT_ADD:
 				{
 					System.Diagnostics.Debug.Assert(eArg.execType == 1 || eArg.execType == 2);
-					// Unlike MOD, ADD on an existing action keeps the old description in memory
-					// while the database gets the new one.
+					// Like MOD, ADD on an existing action updates it in memory and in the database.
 					if(!m_actionTab.Contains(eArg.objID))
 						m_actionTab.Add(eArg.objID, new ActionInfo(eArg.execType, eArg.espTime, eArg.desc));
 					else
@@ -650,6 +651,7 @@ namespace Dalvelia.Monitor.AppScheme
 						ActionInfo actInfo = (ActionInfo)m_actionTab[eArg.objID];
 						actInfo.espTime = eArg.espTime;
 						actInfo.execType = eArg.execType;
+						actInfo.desc = eArg.desc;
 					}
 					UpdateActionDB(eArg);
 					m_iFormScheme.AddAction(No, eArg.objID);
