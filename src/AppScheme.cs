@@ -432,10 +432,8 @@ namespace Dalvelia.Monitor.AppScheme
             foreach (object listObj in m_devTab.Values)
             {
                 tmpArrayList = (ArrayList)listObj;
-                // The loop variable m_schemeMgr hides the field of the same name; it is a
-                // SchemeDevice here.
-                foreach (SchemeDevice m_schemeMgr in tmpArrayList)
-                    m_schemeMgr.SetUserRight(m_role.optNo, m_role.privilege);
+                foreach (SchemeDevice device in tmpArrayList)
+                    device.SetUserRight(m_role.optNo, m_role.privilege);
             }
         }
 
@@ -581,13 +579,13 @@ namespace Dalvelia.Monitor.AppScheme
                             //收到的数据转向op对应的dev
                             for (int i = 0; i < tmpArray.Count; i++)
                             {
-                                SchemeDevice tmpScheme = (SchemeDevice)tmpArray[i];
+                                SchemeDevice device = (SchemeDevice)tmpArray[i];
                                 try
                                 {
                                     // Exceptions from a device are swallowed, so one failing
                                     // device does not stop delivery to the rest or kill the
                                     // thread.
-                                    tmpScheme.ReceiveData(copyData);
+                                    device.ReceiveData(copyData);
                                 }
                                 catch
                                 {

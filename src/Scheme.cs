@@ -438,7 +438,7 @@ namespace Dalvelia.Monitor.AppScheme
 		{
 			if(m_actionTab.Contains(objID))
 			{
-				Debug.Assert(false, "repeated Trigger");
+				Debug.Assert(false, "repeated Action");
 				return;
 			}
 			Debug.Assert(exectype == 1 || exectype == 2);

@@ -28,8 +28,8 @@ namespace Dalvelia.Monitor.AppScheme
     /// </summary>
     public enum SchemeRelation
     {
-        SRL_OR = 1,
-        SRL_AND = 2,
+        SRL_AND = 1,
+        SRL_OR = 2,
     }
     public enum ExecType
     {
@@ -403,7 +403,7 @@ namespace Dalvelia.Monitor.AppScheme
             Debug.Assert(relate == (int)SchemeRelation.SRL_OR || relate == (int)SchemeRelation.SRL_AND);
             Debug.Assert(m_iFormScheme != null);
             // Out-of-range relations return silently; only administrators can create schemes.
-            if (relate < (int)SchemeRelation.SRL_OR || relate > (int)SchemeRelation.SRL_AND)
+            if (relate < (int)SchemeRelation.SRL_AND || relate > (int)SchemeRelation.SRL_OR)
                 return;
             //权限判断
             if (m_role.privilege != (int)Frame.Privilege.PVL_ADMIN)

@@ -177,11 +177,9 @@ namespace Dalvelia.Monitor.AppScheme
 			{
 				if( isEnable)
 				{
-					// 获得收到的操作员名称
-					int length = data[5] | data[6]<<8 | data[7]<<16 | data[8]<<24;
-					string optName;
-					optName = Convert.ToString(length);
-					WriteExecLog(m_curScheme.No, optName);
+					// 获得收到的操作员编号
+					int optNo = data[5] | data[6]<<8 | data[7]<<16 | data[8]<<24;
+					WriteExecLog(m_curScheme.No, Convert.ToString(optNo));
 				}
 				else
 					WriteExecLog(m_curScheme.No, "0");
