@@ -315,7 +315,7 @@ namespace Dalvelia.Monitor.AppScheme
 				MapObject mapObj = (MapObject)objLst[i];
 				// Map objects with ElementStyle 0 are skipped, so triggers and actions on them
 				// never get a row in either device list.
-				if( mapObj.ElementStyle == 0 )
+				if( mapObj.ElementStyle == ElementStyle.cIsElement )
 				{
 					continue;
 				}
@@ -363,10 +363,10 @@ namespace Dalvelia.Monitor.AppScheme
 				}
 				switch(scheme.Relation)
 				{
-					case 1:
+					case (int)SchemeRelation.SRL_AND:
 						lvSchemes.Items[i].SubItems.Add("全与");
 						break;
-					case 2:
+					case (int)SchemeRelation.SRL_OR:
 						lvSchemes.Items[i].SubItems.Add("全或");
 						break;
 					// An unknown relation adds no third subitem, so ChangeStat would later index
@@ -386,19 +386,19 @@ namespace Dalvelia.Monitor.AppScheme
 			//按钮过滤:1--access, 2--configure, 3--manage
 			switch(m_role.privilege)
 			{
-				case 1: 
+				case PrivilegeType.cAdvisor: 
 					btnThree.Visible = false;
 					btnTwo.Visible = false;
 					btnOne.Enabled = false;
 					break;
-				case 2:
+				case PrivilegeType.cLink:
 					btnThree.Visible = false;
 					btnTwo.Visible = true;
 					btnTwo.Enabled = false;
 					btnOne.Visible = true;
 					btnOne.Enabled = false;
 					break;
-				case 3:
+				case PrivilegeType.cPlatform:
 					btnThree.Visible = true;
 					btnThree.Enabled = true;
 					btnTwo.Visible = true;
@@ -430,10 +430,10 @@ namespace Dalvelia.Monitor.AppScheme
 			lvSchemes.Items[i].SubItems.Add("停用");
 			switch(scheme.Relation)
 			{
-				case 1:
+				case (int)SchemeRelation.SRL_AND:
 					lvSchemes.Items[i].SubItems.Add("全与");
 					break;
-				case 2:
+				case (int)SchemeRelation.SRL_OR:
 					lvSchemes.Items[i].SubItems.Add("全或");
 					break;
 				default:
@@ -482,10 +482,10 @@ namespace Dalvelia.Monitor.AppScheme
 					lvSchemes.Items[i].Text = scheme.Name;				
 				switch(scheme.Relation)
 				{
-					case 1:
+					case (int)SchemeRelation.SRL_AND:
 						lvSchemes.Items[i].SubItems[2].Text = "全与";
 						break;
-					case 2:
+					case (int)SchemeRelation.SRL_OR:
 						lvSchemes.Items[i].SubItems[2].Text = "全或";
 						break;
 					default:
@@ -648,7 +648,7 @@ namespace Dalvelia.Monitor.AppScheme
 		private void ControlShow(SchemeStat stat)
 		{
 			// Privilege 1 sees no active buttons for any status.
-			if( m_role.privilege == 1 )
+			if( m_role.privilege == PrivilegeType.cAdvisor )
 			{
 				btnThree.Visible = false;
 				btnTwo.Visible = false;
@@ -665,7 +665,7 @@ namespace Dalvelia.Monitor.AppScheme
 					btnOne.Enabled = true;
 					btnTwo.Text = "启动方案";
 					btnTwo.Enabled = true;
-					if( m_role.privilege == 3 )
+					if( m_role.privilege == PrivilegeType.cPlatform )
 					{
 						btnThree.Text = "删除方案";
 						btnThree.Enabled = true;
@@ -676,7 +676,7 @@ namespace Dalvelia.Monitor.AppScheme
 					btnOne.Text = "执行方案";
 					btnTwo.Text = "停用方案";
 					btnTwo.Enabled = true;
-					if( m_role.privilege == 3 )
+					if( m_role.privilege == PrivilegeType.cPlatform )
 					{
 						btnThree.Text = "创建方案";
 						btnThree.Enabled = true;
@@ -687,7 +687,7 @@ namespace Dalvelia.Monitor.AppScheme
 					btnOne.Text = "结束模拟";
 					btnTwo.Text = "启动方案";
 					btnTwo.Enabled = false;
-					if( m_role.privilege == 3 )
+					if( m_role.privilege == PrivilegeType.cPlatform )
 					{
 						btnThree.Text = "创建方案";
 						btnThree.Enabled = true;
@@ -698,7 +698,7 @@ namespace Dalvelia.Monitor.AppScheme
 					btnOne.Enabled = true;
 					btnTwo.Text = "启动方案";
 					btnTwo.Enabled = false;
-					if( m_role.privilege == 3 )
+					if( m_role.privilege == PrivilegeType.cPlatform )
 					{
 						btnThree.Text = "创建方案";
 						btnThree.Enabled = true;

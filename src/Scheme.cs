@@ -104,7 +104,7 @@ namespace Dalvelia.Monitor.AppScheme
 			get { return m_status; }
 			set 
 			{
-				Debug.Assert((int)value >= 0 && (int)value <= 4);
+				Debug.Assert(value >= SchemeStat.SS_NONE && value <= SchemeStat.SS_SIMULATE);
 				m_status = value; 
 			}
 		}
@@ -372,8 +372,8 @@ namespace Dalvelia.Monitor.AppScheme
 		{
 			int iSta = (int)Status;
 			// 数据库中不会出现启动执行和停止执行状态，遇到这两种状态应该写成方案状态
-			if(iSta > 2)
-				iSta = 2;
+			if(iSta > (int)SchemeStat.SS_START)
+				iSta = (int)SchemeStat.SS_START;
 			return iSta;
 		}
 
@@ -533,7 +533,7 @@ namespace Dalvelia.Monitor.AppScheme
 			trigInfo.isTriggered = true;
 			switch( m_triggerRelation)
 			{
-				case 1:	// and 关系
+				case (int)SchemeRelation.SRL_AND:	// and 关系
 					bool bExec = true;
 					// All-relation: execute only once every trigger is set; an empty trigger table
 					// cannot reach here because objID must be present.
@@ -553,7 +553,7 @@ namespace Dalvelia.Monitor.AppScheme
 							Execute(ExecType.ET_SIMULATE);
 					}
 					break;
-				case 2:	// or 关系
+				case (int)SchemeRelation.SRL_OR:	// or 关系
 					// Any-relation: each first trigger of a device starts execution; Execute
 					// refuses while already RUNNING.
 					if(Status == SchemeStat.SS_START)	// 联动方案
