@@ -489,9 +489,7 @@ namespace Dalvelia.Monitor.AppScheme
             if (m_formScheme == null)
                 m_formScheme = new FormScheme(iFrame, m_schemeMgr, m_role, this);
             m_formScheme.Owner = m_owner;
-            IFormScheme iFormScheme = m_formScheme as IFormScheme;
-            System.Diagnostics.Debug.Assert(iFormScheme != null);
-            m_schemeMgr.SetIFormScheme(iFormScheme);
+            m_schemeMgr.SetIFormScheme(m_formScheme);
             // The panel stays hidden until Active shows it.
             m_formScheme.Hide();
             return true;

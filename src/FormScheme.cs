@@ -522,7 +522,7 @@ namespace Dalvelia.Monitor.AppScheme
 			Debug.Assert(schemeNo == m_curScheme.No);
 			if( m_curScheme.No != schemeNo) return;
 			TriggerInfo trigger = (TriggerInfo)m_curScheme.triggerTab[objID];
-			AddLvItem(ref lvTriggers, m_curScheme, objID, trigger.desc);
+			AddLvItem(lvTriggers, m_curScheme, objID, trigger.desc);
 		}
 
 		public void TriggerChanged(int schemeNo, int objID)
@@ -574,7 +574,7 @@ namespace Dalvelia.Monitor.AppScheme
 			if( m_curScheme.No != schemeNo) return;
 			Scheme scheme = m_iSchemeMgr.GetScheme(schemeNo);
 			ActionInfo act = (ActionInfo)scheme.actionTab[objID];
-			AddLvItem(ref lvActions, m_curScheme, objID, act.desc);
+			AddLvItem(lvActions, m_curScheme, objID, act.desc);
 		}
 		public void ActionChanged(int schemeNo, int objID)
 		{
@@ -725,14 +725,14 @@ namespace Dalvelia.Monitor.AppScheme
 			while(enm.MoveNext())
 			{
 				TriggerInfo trigger = (TriggerInfo)enm.Value;
-				AddLvItem(ref lvTriggers, scheme, (int)enm.Key, trigger.desc);
+				AddLvItem(lvTriggers, scheme, (int)enm.Key, trigger.desc);
 			}
 		}
 		/// <summary>
 		/// Builds one row: name, device code, then for actions the delay and execution type, and
-		/// the description last. The ref parameter is never reassigned.
+		/// the description last.
 		/// </summary>
-		private void AddLvItem(ref ListView lv, Scheme scheme, int objID, string desc)
+		private void AddLvItem(ListView lv, Scheme scheme, int objID, string desc)
 		{
 			//是否为当前设备类型
 			if( !m_devTab.Contains(objID) ) return;
@@ -780,7 +780,7 @@ namespace Dalvelia.Monitor.AppScheme
 			while(enm.MoveNext())
 			{
 				ActionInfo act = (ActionInfo)enm.Value;
-				AddLvItem(ref lvActions, scheme, (int)enm.Key, act.desc);
+				AddLvItem(lvActions, scheme, (int)enm.Key, act.desc);
 			}
 		}
 

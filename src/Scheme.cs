@@ -170,24 +170,15 @@ namespace Dalvelia.Monitor.AppScheme
 					switch(eType)
 					{
 						case ExecType.ET_REAL:	//联动执行
-						{
-							SchemeRealExec sExec = new SchemeRealExec(this, m_iFrame, m_iFormScheme, m_devTab);
-							iExec = sExec;
-						}
+							iExec = new SchemeRealExec(this, m_iFrame, m_iFormScheme, m_devTab);
 							break;
 						case ExecType.ET_HAND:	// 人工执行
-						{
-							SchemeHandExec handExec = new SchemeHandExec(this, m_iFrame, m_iFormScheme, m_devTab);
-							iExec = handExec;
-						}
+							iExec = new SchemeHandExec(this, m_iFrame, m_iFormScheme, m_devTab);
 							break;
 					}
 					break;
 				case SchemeStat.SS_SIMULATE:	// 模拟执行
-				{
-					SchemeSimulateExec simExec = new SchemeSimulateExec(this, m_iFrame, m_iFormScheme, m_devTab);
-					iExec = simExec;
-				}
+					iExec = new SchemeSimulateExec(this, m_iFrame, m_iFormScheme, m_devTab);
 					break;
 			}
 			return iExec;
@@ -379,14 +370,11 @@ namespace Dalvelia.Monitor.AppScheme
 
 		private bool IsExistInDB()
 		{
-			bool bSuccess = false;
 			string sql = " select * from 方案定义表 where 方案编号 = " + No.ToString();
 			DataTable dt = m_iFrame.iDBEngine.GetDataTable(sql);
 			if(dt == null)
 				return false;
-			if(dt.Rows.Count > 0)
-				bSuccess = true;
-			return bSuccess;
+			return dt.Rows.Count > 0;
 		}
 
 		private bool DelDB()
@@ -731,15 +719,12 @@ namespace Dalvelia.Monitor.AppScheme
 		/// <returns></returns>
 		private bool IsTriggerInDB(int objID)
 		{
-			bool bSuccess = false;
 			string sql = "select * from 方案触动表 where 方案编号 = " + No.ToString() + " and 图素ID = " 
 						+ objID.ToString();
 			DataTable dt = m_iFrame.iDBEngine.GetDataTable(sql);
 			if(dt == null)
 				return false;
-			if(dt.Rows.Count > 0)
-				bSuccess = true;
-			return bSuccess;
+			return dt.Rows.Count > 0;
 		}
 		/// <summary>
 		/// 指定的方案动作图素是否存在于方案动作中
@@ -748,15 +733,12 @@ namespace Dalvelia.Monitor.AppScheme
 		/// <returns></returns>
 		private bool IsActionInDB( int objID)
 		{
-			bool bSuccess = false;
 			string sql = "select * from 方案动作表 where 方案编号 = " + No.ToString() + " and 图素ID = " 
 				+ objID.ToString();
 			DataTable dt = m_iFrame.iDBEngine.GetDataTable(sql);
 			if(dt == null)
 				return false;
-			if(dt.Rows.Count > 0)
-				bSuccess = true;
-			return bSuccess;
+			return dt.Rows.Count > 0;
 		}
 
 		private void DelTriggerFromDB( int sNo, int objID)

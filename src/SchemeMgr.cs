@@ -175,7 +175,7 @@ namespace Dalvelia.Monitor.AppScheme
                 {
                     try
                     {
-                        iSchemeDev.Init((IAppScheme)this, m_iFrame.iShowEvent);
+                        iSchemeDev.Init(this, m_iFrame.iShowEvent);
                     }
                     catch
                     {
@@ -569,8 +569,7 @@ namespace Dalvelia.Monitor.AppScheme
         }
         public Scheme Current()
         {
-            Scheme scheme = (Scheme)m_iDicEnum.Value;
-            return scheme;
+            return (Scheme)m_iDicEnum.Value;
         }
         public void SetCurScheme(int schemeNo)
         {
@@ -590,10 +589,7 @@ namespace Dalvelia.Monitor.AppScheme
                 return null;
             }
             else
-            {
-                Scheme scheme = (Scheme)m_schemeTab[schemeNo];
-                return scheme;
-            }
+                return (Scheme)m_schemeTab[schemeNo];
         }
         public void SetIFormScheme(IFormScheme iFormScheme)
         {
@@ -669,14 +665,14 @@ namespace Dalvelia.Monitor.AppScheme
         //IAppApChange消息处理
         public void RecvHandler(byte[] data)
         {
-            int index = (int)data[0];
+            int index = data[0];
             int iMsgOffset = 1;
             switch (index)
             {
                 case 0x02:
-                    int iSchemeNo = data[iMsgOffset++] | (((int)(data[iMsgOffset++])) << 8) |
-                                        (((int)(data[iMsgOffset++])) << 16) |
-                                        (((int)(data[iMsgOffset++])) << 24);
+                    int iSchemeNo = data[iMsgOffset++] | (data[iMsgOffset++] << 8) |
+                                        (data[iMsgOffset++] << 16) |
+                                        (data[iMsgOffset++] << 24);
                     if (!m_schemeTab.Contains(iSchemeNo))
                         return;
                     Scheme scheme = (Scheme)m_schemeTab[iSchemeNo];
