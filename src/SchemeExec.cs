@@ -68,7 +68,7 @@ namespace Dalvelia.Monitor.AppScheme
 		/// <returns></returns>
 		public bool Execute()
 		{
-			bool bSuccess = true;
+			bool isAllAuto = true;
 			if(m_curScheme.Status == SchemeStat.SS_RUNNING)
 				return false;
 			// 将方案状态设为running
@@ -104,21 +104,21 @@ namespace Dalvelia.Monitor.AppScheme
 					m_actionJoinTimerList.Add(timeInfo);
 					// Any confirmation action makes the run depend on a reply, so the auto timer
 					// will not finish it.
-					bSuccess = false;
+					isAllAuto = false;
 				}
 			}
-			m_isAllAuto = bSuccess;
+			m_isAllAuto = isAllAuto;
 			// 执行自动动作
 			if( m_actionAutoTimerList.Count > 0)
 				ExecAutoAction();
 			// 执行联动动作
-			if(!bSuccess)
+			if(!isAllAuto)
 			{
 				SendRequest();
 				m_isAck = false;
 			}
 
-			return bSuccess;
+			return isAllAuto;
 		}
 		/// <summary>
 		/// 强制停止联动
