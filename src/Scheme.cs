@@ -120,7 +120,7 @@ namespace Dalvelia.Monitor.AppScheme
 		/// <summary>
 		/// 读取数据库创建 scheme时的构造函数
 		/// </summary>
-		/// <param name="iFrame">应用平台</param
+		/// <param name="iFrame">应用平台</param>
 		/// <param name="iFormScheme">主界面</param>
 		/// <param name="devTab">配置文件中定义的所有设备列表</param>
 		public Scheme(IFrame iFrame, IFormScheme iFormScheme, Hashtable devTab)
